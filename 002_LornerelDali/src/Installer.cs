@@ -20,8 +20,8 @@ namespace Lornerel.Dali
 			// AssemblyPath is passed in by the installer context and holds the full path of this
 			// assembly file.
 			String path = Context.Parameters["AssemblyPath"];
-			// strip off the remaining \Dali.dll part of the string.
-			path = path.Substring(0, path.LastIndexOf("\\"));
+			// strip off the remaining Dali.dll part of the string.
+			path = System.IO.Path.GetDirectoryName(path);
 			
 			RegistryKey lm = Registry.LocalMachine.OpenSubKey("SOFTWARE", RegistryKeyPermissionCheck.ReadWriteSubTree);
 			
