@@ -335,12 +335,12 @@ namespace Lornerel.Dali.DaliStudio
 		public void SetPreferences()
 		{
 			Preferences preferences = this.Preferences.Clone();
-			DialogResult result = ShowPreferences(preferences);
+			DialogResult result = ShowPreferences(this, preferences);
 			if (result == DialogResult.OK) //save these settings
 				this.Preferences = preferences;
 		}
 
-		private DialogResult ShowPreferences(Preferences preferences)
+		internal static DialogResult ShowPreferences(IWin32Window owner, Preferences preferences)
 		{
 			Form form;
 
@@ -364,7 +364,7 @@ namespace Lornerel.Dali.DaliStudio
 				prefForm.Preferences = preferences;
 			}
 
-			return form.ShowDialog(this);
+			return form.ShowDialog(owner);
 		}
 
 		public Preferences Preferences
