@@ -219,6 +219,7 @@ namespace Lornerel.Dali.DaliStudio
 				default:
 					throw new ApplicationException("Invalid invariant name " + invariantName);
 			}
+			if (activeControl is Base20ProviderControl) ((Base20ProviderControl)activeControl).DataConnection = DataConnection;
 			activeControl.Parent = providerPanel;
 			providerPanel.Controls.Add(activeControl);
 		}
