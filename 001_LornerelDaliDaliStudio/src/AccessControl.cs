@@ -93,7 +93,7 @@ namespace Lornerel.Dali.DaliStudio
 			this.databaseFileNameControl.Filter = "MS Access Database Files|*.mdb|All Files|*.*";
 			this.databaseFileNameControl.Location = new System.Drawing.Point(5, 1);
 			this.databaseFileNameControl.Name = "databaseFileNameControl";
-			this.databaseFileNameControl.Size = new System.Drawing.Size(232, 36);
+			this.databaseFileNameControl.Size = new System.Drawing.Size(360, 36);
 			this.databaseFileNameControl.TabIndex = 12;
 			//
 			// groupBox2
