@@ -282,10 +282,9 @@ namespace Lornerel.Dali
                         throw new NullKeyFieldException(memberData.FieldName);
 
                     // Writing to a ReadOnly column would throw, so such columns are skipped and
-                    // keep their current value. Unlike Insert, values are not passed through
-                    // ConvertToDB.
+                    // keep their current value. As in Insert, values pass through ConvertToDB.
                     if (!dataTable.Columns[memberData.ColumnName].ReadOnly)
-                        dataRow[memberData.ColumnName] = value;
+                        dataRow[memberData.ColumnName] = ConvertToDB(value, memberData);
                 }
 
                 returnValue = true;
