@@ -98,6 +98,14 @@ namespace Lornerel.Dali.DaliStudio
 
 		private bool ValidateBuildTab()
 		{
+			return ValidateNamespace(namespaceTextBox, errorProvider);
+		}
+
+		/// <summary>
+		/// The Build tab's namespace check, also run by the wizard's NamespaceWizardPageControl.
+		/// </summary>
+		internal static bool ValidateNamespace(TextBox namespaceTextBox, ErrorProvider errorProvider)
+		{
 			// Clears any earlier error first so a corrected entry loses its icon.
 			errorProvider.SetError(namespaceTextBox, "");
 
