@@ -103,6 +103,22 @@ namespace Lornerel.Dali.Tests.Ds
 		}
 
 		[Fact]
+		public void ExplicitOptionsLimitMapping()
+		{
+			DataSet ds;
+			DataManager dm = Db.Manager(out ds);
+			dm.Options.ExplicitMembers = true;
+			dm.Insert(new Item { Code = "a", Qty = 3, Label = "A" });
+			Assert.Equal(new object[] { "a", DBNull.Value, "A" }, ds.Tables["Item"].Rows.Find("a").ItemArray);
+
+			dm = Db.Manager(out ds);
+			dm.Options.ExplicitColumnNames = true;
+			Assert.Throws<NoColumnNameException>(() => dm.Insert(new Item { Code = "a" }));
+			dm.Options.ExplicitTableNames = true;
+			Assert.Throws<NoDaliClassAttributeException>(() => dm.Count<NoKey>(null));
+		}
+
+		[Fact]
 		public void NullsConvertBothWays()
 		{
 			DataSet ds;
