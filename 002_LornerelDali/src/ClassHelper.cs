@@ -1191,6 +1191,12 @@ namespace Lornerel.Dali
             UpdateCommand.Connection = conn;
             UpdateCommand.Transaction = trans;
 
+            if (CheckConcurrencyUseRowVersion)
+            {
+                VersionCommand.Connection = conn;
+                VersionCommand.Transaction = trans;
+            }
+
             ConnectionState origConnState = ConnectionState.Closed;
 
             try
@@ -1210,7 +1216,7 @@ namespace Lornerel.Dali
                 if (CheckConcurrencyUseRowVersion)
                 {
                     object tmp = VersionCommand.ExecuteScalar();
-                    ConvertFromDB(tmp, rowVersionMemberData);
+                    tmp = ConvertFromDB(tmp, rowVersionMemberData);
                     SetMemberValue(obj, rowVersionMemberData.FieldName, tmp);
                 }
 

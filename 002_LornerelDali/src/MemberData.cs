@@ -87,6 +87,7 @@ namespace Lornerel.Dali
 			if(attrib.IsRowVersion)
 			{
 				IsRowVersion     = true;
+				IsReadOnly       = true;
 			}
 		}
 	}
