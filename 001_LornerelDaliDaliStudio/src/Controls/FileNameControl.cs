@@ -26,6 +26,17 @@ namespace Lornerel.Dali.DaliStudio.Controls
 			set { this.fileNameTextBox.Text = value; }
 		}
 
+		/// <summary>
+		/// Raised when the text changes, so bindings on FileName with OnPropertyChanged write back.
+		/// </summary>
+		public event EventHandler FileNameChanged;
+
+		private void fileNameTextBox_TextChanged(object sender, EventArgs e)
+		{
+			if (FileNameChanged != null)
+				FileNameChanged(this, e);
+		}
+
 		public string DefaultExtension
 		{
 			get
@@ -166,6 +177,7 @@ namespace Lornerel.Dali.DaliStudio.Controls
 			this.fileNameTextBox.Name = "fileNameTextBox";
 			this.fileNameTextBox.Size = new System.Drawing.Size(206, 20);
 			this.fileNameTextBox.TabIndex = 9;
+			this.fileNameTextBox.TextChanged += new System.EventHandler(this.fileNameTextBox_TextChanged);
 			// 
 			// label
 			// 
