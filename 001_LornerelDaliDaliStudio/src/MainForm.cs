@@ -59,6 +59,7 @@ namespace Lornerel.Dali.DaliStudio
 			this.useWizardsMenuItem.Checked = options.UseWizards;
 
 			FillTree();
+			this.ActiveControl = this.treeView;
 
 			if (!loaded && options.UseWizards)
 				EditDefaultPreferences();

@@ -193,6 +193,23 @@ namespace DaliStudio.Tests
 				// Checking writes IsSelected back to the model.
 				orders.Nodes[1].Checked = true;
 				Assert.True(connection.Tables["Orders"].Columns["Customer"].IsSelected);
+
+				// Edit reads again into the same connection, whose node is rebuilt; Remove drops it.
+				TreeView tree = Find<TreeView>(form, "treeView");
+				tree.SelectedNode = orders;
+				Dialogs(() => Click(form, "editConnectionMenuItem"), dialog =>
+				{
+					Find<TextBox>(dialog, "dataConnectionNameTextBox").Text = "Shop";
+					Button ok = Find<Button>(dialog, "okButton");
+					ok.Focus();
+					ok.PerformClick();
+				});
+				node = Assert.Single(tree.Nodes.Cast<TreeNode>());
+				Assert.Equal("Shop", node.Text);
+				Assert.True(Node(Node(node, "Order (Orders)"), "Customer").Checked);
+				Click(form, "removeConnectionMenuItem");
+				Assert.Empty(tree.Nodes);
+				Assert.Empty(Settings.DataConnections);
 				form.Close();
 			}
 		}
