@@ -946,7 +946,7 @@ namespace Lornerel.Dali
 
                     if (memberData.IsNullable)
                     {
-                        ((IDataParameter)DeleteCommand.Parameters[i++]).Value = val == null ? 1 : 0;
+                        ((IDataParameter)DeleteCommand.Parameters[i++]).Value = val == System.DBNull.Value ? 1 : 0;
                     }
                     ((IDataParameter)DeleteCommand.Parameters[i++]).Value = val;
                 }
@@ -958,7 +958,7 @@ namespace Lornerel.Dali
 
                 if (rowVersionMemberData.IsNullable)
                 {
-                    ((IDataParameter)DeleteCommand.Parameters[i++]).Value = val == null ? 1 : 0;
+                    ((IDataParameter)DeleteCommand.Parameters[i++]).Value = val == System.DBNull.Value ? 1 : 0;
                 }
                 ((IDataParameter)DeleteCommand.Parameters[i++]).Value = val;
             }
@@ -1011,7 +1011,7 @@ namespace Lornerel.Dali
 
                     if (memberData.IsNullable)
                     {
-                        ((IDataParameter)UpdateCommand.Parameters[i++]).Value = val == null ? 1 : 0; ;
+                        ((IDataParameter)UpdateCommand.Parameters[i++]).Value = val == System.DBNull.Value ? 1 : 0; ;
                     }
                     ((IDataParameter)UpdateCommand.Parameters[i++]).Value = val;
                 }
@@ -1023,7 +1023,7 @@ namespace Lornerel.Dali
 
                 if (rowVersionMemberData.IsNullable)
                 {
-                    ((IDataParameter)UpdateCommand.Parameters[i++]).Value = val == null ? 1 : 0; ;
+                    ((IDataParameter)UpdateCommand.Parameters[i++]).Value = val == System.DBNull.Value ? 1 : 0; ;
                 }
                 ((IDataParameter)UpdateCommand.Parameters[i++]).Value = val;
             }

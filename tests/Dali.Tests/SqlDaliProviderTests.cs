@@ -16,7 +16,8 @@ namespace Lornerel.Dali.Tests.Sql
 	{
 		public int Id;
 		public string Name;
-		public int? Age;
+		[DaliMember(ColumnName = "Age")]
+		public int? Years;
 		public decimal Amount;
 		public DateTime Born;
 	}
@@ -97,7 +98,7 @@ namespace Lornerel.Dali.Tests.Sql
 		{
 			Person p = manager.Create<Person>();
 			p.Name = name;
-			p.Age = age;
+			p.Years = age;
 			p.Amount = 12.5m;
 			p.Born = new DateTime(1990, 5, 17, 8, 30, 0);
 			return p;
@@ -121,13 +122,13 @@ namespace Lornerel.Dali.Tests.Sql
 			loaded.Id = p.Id;
 			Assert.True(manager.Load(loaded));
 			Assert.Equal("Ann", loaded.Name);
-			Assert.Equal(30, loaded.Age);
+			Assert.Equal(30, loaded.Years);
 			Assert.Equal(12.5m, loaded.Amount);
 			Assert.Equal(p.Born, loaded.Born);
 
 			p.Name = "Anna";
 			Assert.True(manager.Update(p));
-			p.Age = null;
+			p.Years = null;
 			Assert.True(manager.Save(p));
 			Assert.Equal("Inserted Updated Updated", string.Join(" ", events));
 
@@ -137,7 +138,7 @@ namespace Lornerel.Dali.Tests.Sql
 
 			Assert.True(manager.Load(loaded));
 			Assert.Equal("Anna", loaded.Name);
-			Assert.Null(loaded.Age);
+			Assert.Null(loaded.Years);
 
 			Assert.True(manager.Delete(p));
 			Assert.False(manager.Exists(p));
@@ -184,7 +185,7 @@ namespace Lornerel.Dali.Tests.Sql
 			foreach (string name in new[] { "Cid", "Bea", "Abe" })
 				Assert.True(manager.Insert(NewPerson(manager, name, name.Length * 10 + name[0])));
 
-			List<Person> found = manager.Find<Person>("Age > 95", "Name DESC");
+			List<Person> found = manager.Find<Person>("Years > 95", "Years DESC");
 			Assert.Equal(new[] { "Cid", "Bea" }, found.ConvertAll(p => p.Name));
 			Assert.Equal(DataState.Unchanged, found[0].DataState);
 			ArrayList all = manager.Find(typeof(Person), null, "Name");
@@ -231,13 +232,17 @@ namespace Lornerel.Dali.Tests.Sql
 			DataManager mine = db.Manager(ConflictOption.CompareAllSearchableValues);
 			Person p = NewPerson(mine, "Con", 40);
 			Assert.True(mine.Insert(p));
-			p.Age = 41;
+			p.Years = null;
+			Assert.True(mine.Update(p));
+			p.Years = 41;
 			Assert.True(mine.Update(p));
 
 			db.Execute("UPDATE [Person] SET [Age] = 99 WHERE [Id] = " + p.Id);
 			p.Name = "Mine";
 			Assert.Throws<DaliConcurrencyException>(() => mine.Update(p));
 			Assert.Throws<DaliConcurrencyException>(() => mine.Delete(p));
+			Assert.True(mine.Load(p));
+			Assert.True(mine.Delete(p));
 
 			DataManager versioned = db.Manager(ConflictOption.CompareRowVersion);
 			versioned.Options.UseTransactions = true;
