@@ -50,11 +50,9 @@ namespace SqlServerStandIn
 					thread.Start();
 				}
 			}
-			catch (SocketException)
+			catch (Exception)
 			{
-			}
-			catch (ObjectDisposedException)
-			{
+				// Dispose stopped the listener.
 			}
 		}
 

@@ -63,30 +63,38 @@ namespace SqlServerStandIn
 						EndTransaction("ROLLBACK");
 
 					TdsWriter w = new TdsWriter();
-					if (type == 0x12)
-						w.Write(preLoginReply);
-					else if (type == 0x10)
-						Login(message, w);
-					else if (type == 0x01)
+					try
 					{
-						int headers = BitConverter.ToInt32(message, 0);
-						bool ok = Execute(Encoding.Unicode.GetString(message, headers, message.Length - headers), new List<Param>(), w, 0xFD);
-						w.Done(0xFD, (ushort) (ok ? 0 : 2), 0, 0);
+						if (type == 0x12)
+							w.Write(preLoginReply);
+						else if (type == 0x10)
+							Login(message, w);
+						else if (type == 0x01)
+						{
+							int headers = BitConverter.ToInt32(message, 0);
+							bool ok = Execute(Encoding.Unicode.GetString(message, headers, message.Length - headers), new List<Param>(), w, 0xFD);
+							w.Done(0xFD, (ushort) (ok ? 0 : 2), 0, 0);
+						}
+						else if (type == 0x03)
+							Rpc(message, w);
+						else if (type == 0x0E)
+							Transaction(message, w);
+						else
+							w.Done(0xFD, 0x20, 0, 0);
 					}
-					else if (type == 0x03)
-						Rpc(message, w);
-					else if (type == 0x0E)
-						Transaction(message, w);
-					else
-						w.Done(0xFD, 0x20, 0, 0);
+					catch (Exception e)
+					{
+						// A request this stand-in can not read gets an error rather than no reply.
+						w = new TdsWriter();
+						w.Error(50000, 16, e.Message);
+						w.Done(0xFD, 2, 0, 0);
+					}
 					Send(w.ToArray());
 				}
 			}
-			catch (IOException)
+			catch (Exception)
 			{
-			}
-			catch (ObjectDisposedException)
-			{
+				// The client went away or the server was disposed.
 			}
 			finally
 			{
