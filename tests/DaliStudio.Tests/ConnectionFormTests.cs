@@ -12,7 +12,6 @@ namespace DaliStudio.Tests
 	/// The data connection dialog (job S3) and the provider controls it shows, driven without
 	/// ShowDialog: the form is shown modeless and OK is clicked through PerformClick.
 	/// </summary>
-	[Collection("WinForms")]
 	public class ConnectionFormTests
 	{
 		[Fact]
