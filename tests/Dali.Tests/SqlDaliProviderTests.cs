@@ -256,6 +256,9 @@ namespace Lornerel.Dali.Tests.Sql
 			db.Execute("UPDATE [Doc] SET [Title] = 'theirs' WHERE [Id] = " + doc.Id);
 			doc.Title = "v2";
 			Assert.Throws<DaliConcurrencyException>(() => versioned.Update(doc));
+			// The failed update leaves its transaction open; closing rolls it back.
+			versioned.Connection.Close();
+			db.Execute("UPDATE [Doc] SET [Title] = 'free' WHERE [Id] = " + doc.Id);
 		}
 
 		[Fact]
