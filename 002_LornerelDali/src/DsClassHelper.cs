@@ -417,37 +417,7 @@ namespace Lornerel.Dali
 
 					object obj2 = dataRow[columnName];
 
-					Type fieldType = null;
-
-					fieldType = memberData.Type;
-
-					// conversion rules:
-					//  1. nulls stay null
-					//  2. strings for enums
-					//  3. convertible values are changed to the member type
-					//	4. (byte[] -> byte[]) -> no conversion
-					//	5. (byte[] -> other) -> deserialize
-					//	6. (Guid) -> no conversion
-					//  7. exception otherwise
-
-					if ( obj2 == DBNull.Value )
-						obj2 = null;
-
-					else if (fieldType.IsEnum && obj2.GetType() == typeof(string))
-						obj2 = Enum.Parse(fieldType, obj2.ToString(), false);
-
-					else if ( typeof(IConvertible).IsAssignableFrom(obj2.GetType()) )
-						obj2 = Convert.ChangeType( obj2, fieldType );
-                    
-                    else if (memberData.DataType == typeof(byte[]))
-                    {
-                        // A byte[] column goes into a byte[] member unchanged. For any other
-                        // member type the bytes are treated as serialized data and deserialized.
-                        if ( memberData.Type != typeof(byte[]) )
-                            obj2 = ClassHelper.Deserialize( (byte[]) obj2 );
-                    }
-					else if ( memberData.DataType != typeof(Guid) )
-						throw new DataTypeNotSupportedException(obj2.GetType());
+					obj2 = ConvertFromDB(obj2, memberData);
 
 					SetMemberValue(returnObject, memberData.FieldName, obj2);
 				}
@@ -498,35 +468,7 @@ namespace Lornerel.Dali
 
                     object obj2 = dataRow[columnName];
 
-                    Type fieldType = null;
-
-                    fieldType = memberData.Type;
-
-                    // conversion rules:
-                    //  1. nulls stay null
-                    //  2. strings for enums
-                    //  3. convertible values are changed to the member type
-                    //  4. (byte[] -> byte[]) -> no conversion
-                    //  5. (byte[] -> other) -> deserialize
-                    //  6. (Guid) -> no conversion
-                    //  7. exception otherwise
-
-                    if (obj2 == DBNull.Value)
-                        obj2 = null;
-
-                    else if (fieldType.IsEnum && obj2.GetType() == typeof(string))
-                        obj2 = Enum.Parse(fieldType, obj2.ToString(), false);
-
-                    else if (typeof(IConvertible).IsAssignableFrom(obj2.GetType()))
-                        obj2 = Convert.ChangeType(obj2, fieldType);
-
-                    else if (memberData.DataType == typeof(byte[]))
-                    {
-                        if (memberData.Type != typeof(byte[]))
-                            obj2 = ClassHelper.Deserialize((byte[])obj2);
-                    }
-                    else if (memberData.DataType != typeof(Guid))
-                        throw new DataTypeNotSupportedException(obj2.GetType());
+                    obj2 = ConvertFromDB(obj2, memberData);
 
                     SetMemberValue(returnObject, memberData.FieldName, obj2);
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Web.UI.WebControls;
 using Lornerel.Dali;
 using Xunit;
 
@@ -23,6 +24,14 @@ namespace Lornerel.Dali.Tests.Ds
 		public int Qty;
 		[DaliMember(ColumnName = "Title")]
 		public string Label { get; set; }
+	}
+
+	[DaliClass(TableName = "Opt")]
+	public class Opt
+	{
+		public int Id;
+		public int? N;
+		public TextBox Note = new TextBox();
 	}
 
 	internal static class Db
@@ -172,6 +181,24 @@ namespace Lornerel.Dali.Tests.Ds
 			Item a = new Item { Code = "a", Label = "A" };
 			dm.Insert(a);
 			Assert.Same(a, dm.Find(new Item { Code = "a" }));
+		}
+
+		[Fact]
+		public void FindConvertsAsLoadDoes()
+		{
+			DataSet ds;
+			DataManager dm = Db.Manager(out ds);
+			DataTable table = ds.Tables.Add("Opt");
+			table.PrimaryKey = new[] { table.Columns.Add("Id", typeof(int)) };
+			table.Columns.Add("N", typeof(int));
+			table.Columns.Add("Note", typeof(string));
+			table.Rows.Add(1, 5, "five");
+			table.Rows.Add(2, null, "none");
+
+			List<Opt> found = dm.Find<Opt>("Id > 0", "Id");
+			Assert.Equal(new int?[] { 5, null }, found.ConvertAll(o => o.N));
+			Assert.Equal(new[] { "five", "none" }, found.ConvertAll(o => o.Note.Text));
+			Assert.Null(((Opt)dm.Find(typeof(Opt), "Id > 0", "Id")[1]).N);
 		}
 	}
 }
