@@ -138,18 +138,18 @@ namespace Lornerel.Dali.DaliStudio
 		}
 
 		/// <summary>
-		/// Order of precedence: the name stored on the connection, then the selected row, then
-		/// "Other".
+		/// Order of precedence: the selected row, then the name stored on the connection, then
+		/// "Other". A stored connection's row is selected on load and can not be changed.
 		/// </summary>
 		private string invariantName
 		{
 			get
 			{
-				if (DataConnection.InvariantName != null)
-					return DataConnection.InvariantName;
-
 				if (providerRow != null && !providerRow.IsNull("InvariantName"))
 					return providerRow["InvariantName"] as string;
+
+				if (DataConnection.InvariantName != null)
+					return DataConnection.InvariantName;
 
 				return "Other";
 			}
@@ -195,8 +195,8 @@ namespace Lornerel.Dali.DaliStudio
 		{
 			providerPanel.Controls.Clear();
 
-			// ODBC shares the OleDb control. Any other registered provider reaches the default
-			// case and throws.
+			// ODBC and any other registered provider share the OleDb control, which takes a
+			// connection string.
 			switch(invariantName) {
 				case "System.Data.SqlClient":
 					activeControl = currentSqlControl;
@@ -205,6 +205,7 @@ namespace Lornerel.Dali.DaliStudio
 					activeControl = currentOleDbControl;
 					break;
 				case "System.Data.Odbc":
+				default:
 					activeControl = currentOleDbControl;
 					break;
 				case "System.Data.OracleClient":
@@ -216,8 +217,6 @@ namespace Lornerel.Dali.DaliStudio
 				case "Other":
 					activeControl = currentNon20Control;
 					break;
-				default:
-					throw new ApplicationException("Invalid invariant name " + invariantName);
 			}
 			if (activeControl is Base20ProviderControl) ((Base20ProviderControl)activeControl).DataConnection = DataConnection;
 			activeControl.Parent = providerPanel;
@@ -233,6 +232,15 @@ namespace Lornerel.Dali.DaliStudio
 			if (activeControl.GetType().IsSubclassOf(typeof(Base20ProviderControl)) && !((Base20ProviderControl)activeControl).IsValid) 
 			{
 				MessageBox.Show(this, ((Base20ProviderControl)activeControl).LastError, "Missing Information", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				this.DialogResult = DialogResult.None;
+				return;
+			}
+
+			// "Not Listed" has no factory to read tables through.
+			if (Factory == null)
+			{
+				MessageBox.Show(this, "Please choose a data provider from the list.", "Missing Information", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				this.DialogResult = DialogResult.None;
 				return;
 			}
 
@@ -282,6 +290,8 @@ namespace Lornerel.Dali.DaliStudio
 					// SchemaType.Source reads the column metadata and primary key without fetching
 					// rows.
 					adapter.FillSchema(columnsTable, SchemaType.Source);
+					adapter.Dispose();
+					tableSchemaCommand.Dispose();
 
 					foreach (DataColumn column in columnsTable.Columns)
 					{
@@ -316,6 +326,7 @@ namespace Lornerel.Dali.DaliStudio
 			catch (Exception ex)
 			{
 				MessageBox.Show(this, "An exception was thrown while trying to connect to the database. Verify all the database settings supplied are valid. The following exception details may provide more information: \r\n\r\n" + ex.GetType().Name + "\r\n" + ex.Message, "Connection Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+				this.DialogResult = DialogResult.None;
 			}
 			finally
 			{
@@ -376,8 +387,8 @@ namespace Lornerel.Dali.DaliStudio
 
 		/// <summary>
 		/// The OK button starts with no DialogResult. It closes the form only after it has gained
-		/// focus while a Base20ProviderControl reports valid input. Once set, it is never reset
-		/// here.
+		/// focus while a Base20ProviderControl reports valid input; okButton_Click sets the form's
+		/// DialogResult back to None when the input is missing or reading the tables fails.
 		/// </summary>
 		private void okButton_Enter(object sender, System.EventArgs e)
 		{

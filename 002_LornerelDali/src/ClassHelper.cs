@@ -302,9 +302,9 @@ namespace Lornerel.Dali
                 paramName = this.dataManager.DaliProvider.CreateParameterName(md.ColumnName);
                 columnName = this.dataManager.DaliProvider.CreateQuotedIdentifier(md.ColumnName);
 
-                //Update overwrites all columns (except identity and row version)
+                //Update overwrites all columns (except read-only ones: identity, row version, computed)
                 // so that will be included in SET clause
-                if (! (md.IsAutoIncrement || md.IsRowVersion) )
+                if (!md.IsReadOnly)
                 {
                     string setPair = string.Format("{0} = {1}", columnName, paramName);
                     setPairs.Add(setPair);
@@ -554,15 +554,18 @@ namespace Lornerel.Dali
                 if (memberData.FieldName != memberData.ColumnName)
                 {
                     bool found = false;
+                    int from = 0;
                     do
                     {
                         found = false;
 
-                        //search for fieldname in the where criteria or sort order clauses
-                        //if found, replace text with columnname
-                        int ix = str.IndexOf(memberData.FieldName);
+                        //search for fieldname in the where criteria or sort order clauses, after the
+                        //last one looked at; if found, replace text with columnname
+                        int ix = str.IndexOf(memberData.FieldName, from);
                         if (ix > -1)
                         {
+                            from = ix + 1;
+                            found = true;
                             int ixEnd = ix + memberData.FieldName.Length;
                             //check that this is the whole name of the database column and not just a part
                             //  for exmple, FieldName "ID" and there is a column "StudentID" - should not count
@@ -704,6 +707,10 @@ namespace Lornerel.Dali
                 fieldInfo.SetValue(obj, val, this.bindingFlags, null, null);
                 return;
             }
+
+            // A column without a member (a required column the class leaves out) keeps no value.
+            if (memberInfo == null)
+                return;
 
             PropertyInfo propInfo = (PropertyInfo) memberInfo;
             if (propInfo.PropertyType.IsSubclassOf(typeof(WebControl)))

@@ -777,9 +777,9 @@ namespace Lornerel.Dali
 
             Type type = this.theObject_dali_.GetType();
 
-            // Casts to the concrete DataManager and needs dataManager_dali_ set, because the
-            // DataManager.Default fallback is not used here.
-            IList keys = ((Lornerel.Dali.DataManager) this.dataManager_dali_).GetClassHelper(type).keyMemberDataList;
+            // Casts to the concrete DataManager; the DataManager property falls back to
+            // DataManager.Default.
+            IList keys = ((Lornerel.Dali.DataManager) this.DataManager).GetClassHelper(type).keyMemberDataList;
 
             // The hash comes from the type name plus the key values. For example, type N.Order
             // with key 42 gives "N.Order|42".

@@ -78,34 +78,36 @@ namespace Lornerel.Dali
 		private static Hashtable types_;
 
 		/// <summary>
-		/// The table is built lazily on first use with no locking, so two threads may each build
-		/// it; both end up with the same contents.
+		/// The table is built lazily on first use, under a lock, so no thread sees it half filled.
 		/// </summary>
 		private static Hashtable types
 		{
 			get
 			{
-				if (types_ == null)
+				lock (typeof(DaliProvider))
 				{
-					types_ = new Hashtable();
+					if (types_ == null)
+					{
+						types_ = new Hashtable();
 
-					types_[typeof(string)] = DbType.String;
-					types_[typeof(byte[])] = DbType.Binary;
+						types_[typeof(string)] = DbType.String;
+						types_[typeof(byte[])] = DbType.Binary;
 
-					types_[typeof(bool)] = DbType.Boolean;
-					types_[typeof(byte)] = DbType.Byte;
-					types_[typeof(decimal)] = DbType.Decimal;
-					types_[typeof(DateTime)] = DbType.DateTime;
-					types_[typeof(double)] = DbType.Double;
-					types_[typeof(Guid)] = DbType.Guid;
-					types_[typeof(short)] = DbType.Int16;
-					types_[typeof(int)] = DbType.Int32;
-					types_[typeof(long)] = DbType.Int64;
-					types_[typeof(sbyte)] = DbType.SByte;
-					types_[typeof(float)] = DbType.Single;
-					types_[typeof(ushort)] = DbType.UInt16;
-					types_[typeof(uint)] = DbType.UInt32;
-					types_[typeof(ulong)] = DbType.UInt64;
+						types_[typeof(bool)] = DbType.Boolean;
+						types_[typeof(byte)] = DbType.Byte;
+						types_[typeof(decimal)] = DbType.Decimal;
+						types_[typeof(DateTime)] = DbType.DateTime;
+						types_[typeof(double)] = DbType.Double;
+						types_[typeof(Guid)] = DbType.Guid;
+						types_[typeof(short)] = DbType.Int16;
+						types_[typeof(int)] = DbType.Int32;
+						types_[typeof(long)] = DbType.Int64;
+						types_[typeof(sbyte)] = DbType.SByte;
+						types_[typeof(float)] = DbType.Single;
+						types_[typeof(ushort)] = DbType.UInt16;
+						types_[typeof(uint)] = DbType.UInt32;
+						types_[typeof(ulong)] = DbType.UInt64;
+					}
 				}
 
 				return types_;

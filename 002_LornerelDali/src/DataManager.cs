@@ -529,6 +529,25 @@ namespace Lornerel.Dali
 			}
 		}
 
+
+		/// <summary>
+		///  Roll back the transaction of a failed operation and close the connection. Do nothing if
+		///  an external transaction is being used or no transaction is pending.
+		/// </summary>
+		private void RollbackTransaction()
+		{
+			// DataSet based DaliProviders do not use transactions
+			if (usesDsDaliProvider_)
+				return;
+
+			// A committed transaction no longer has a connection.
+			if (!useExternalTransaction_ && Options.UseTransactions && transaction != null && transaction.Connection != null)
+			{
+				transaction.Rollback();
+				Connection.Close();
+			}
+		}
+
 		#endregion
 
 		#region Registration of Types
@@ -745,11 +764,13 @@ namespace Lornerel.Dali
 			}
 			catch (DaliException)
 			{
+				RollbackTransaction();
 				// Re-throw for prevention of DaliException wrapping by generic Exception catch
 				throw;
 			}
 			catch (System.Exception e)
 			{
+				RollbackTransaction();
 				throw new ObjectLoadException(e);
 			}
 		}
@@ -807,11 +828,13 @@ namespace Lornerel.Dali
 			}
 			catch (DaliException)
 			{
+				RollbackTransaction();
 				// Re-throw for prevention of DaliException wrapping by generic Exception catch
 				throw;
 			}
 			catch (System.Exception e)
 			{
+				RollbackTransaction();
 				throw new ObjectLoadException(e);
 			}
 		}
@@ -846,20 +869,21 @@ namespace Lornerel.Dali
 				ret = helper.Insert(new ConnectionInfo(connection, transaction, dataSet), obj);
 				CommitTransaction();
 
-				// IDictionary.Add throws on a duplicate key, so inserting a POCO whose key is
-				// already cached fails after the row was written.
+				// The indexer replaces an entry left by an earlier Delete of the same key.
 				if (ret && Cache != null)
-					Cache.Add(GetUniqueObjectIdentifier(obj), obj);
+					Cache[GetUniqueObjectIdentifier(obj)] = obj;
 
 				return ret;
 			}
 			catch (DaliException)
 			{
+				RollbackTransaction();
 				// Re-throw for prevention of DaliException wrapping by generic Exception catch
 				throw;
 			}
 			catch (System.Exception e)
 			{
+				RollbackTransaction();
 				throw new ObjectInsertException(e);
 			}
 
@@ -917,11 +941,13 @@ namespace Lornerel.Dali
 			}
 			catch (DaliException)
 			{
+				RollbackTransaction();
 				// Re-throw for prevention of DaliException wrapping by generic Exception catch
 				throw;
 			}
 			catch (System.Exception e2)
 			{
+				RollbackTransaction();
 				throw new ObjectInsertException(e2);
 			}
 			finally
@@ -934,7 +960,7 @@ namespace Lornerel.Dali
 					obj.DataState = DataState.Unchanged;
 
 					if (Cache != null)
-						Cache.Add(GetUniqueObjectIdentifier(obj), obj);
+						Cache[GetUniqueObjectIdentifier(obj)] = obj;
 				}
 
 				obj.OnInserted(obj, new DaliObjectChangedEventArgs( ret ? ChangeStatus.Successful : ChangeStatus.Failed, EventType.Inserted));
@@ -973,11 +999,13 @@ namespace Lornerel.Dali
 			}
 			catch (DaliException)
 			{
+				RollbackTransaction();
 				// Re-throw for prevention of DaliException wrapping by generic Exception catch
 				throw;
 			}
 			catch (System.Exception e)
 			{
+				RollbackTransaction();
 				throw new ObjectUpdateException(e);
 			}
 
@@ -1049,11 +1077,13 @@ namespace Lornerel.Dali
 			}
 			catch (DaliException)
 			{
+				RollbackTransaction();
 				// Re-throw for prevention of DaliException wrapping by generic Exception catch
 				throw;
 			}
 			catch (System.Exception e2)
 			{
+				RollbackTransaction();
 				throw new ObjectUpdateException(e2);
 			}
 			finally
@@ -1112,11 +1142,13 @@ namespace Lornerel.Dali
 			}
 			catch (DaliException)
 			{
+				RollbackTransaction();
 				// Re-throw for prevention of DaliException wrapping by generic Exception catch
 				throw;
 			}
 			catch (System.Exception e)
 			{
+				RollbackTransaction();
 				throw new ObjectUpdateException(e);
 			}
 
@@ -1131,11 +1163,13 @@ namespace Lornerel.Dali
 				}
 				catch (DaliException)
 				{
+					RollbackTransaction();
 					// Re-throw for prevention of DaliException wrapping by generic Exception catch
 					throw;
 				}
 				catch (System.Exception e2)
 				{
+					RollbackTransaction();
 					throw new ObjectInsertException(e2);
 				}
 			}
@@ -1209,11 +1243,13 @@ namespace Lornerel.Dali
 						}
 						catch (DaliException)
 						{
+							RollbackTransaction();
 							// Re-throw for prevention of DaliException wrapping by generic Exception catch
 							throw;
 						}
 						catch (System.Exception e2)
 						{
+							RollbackTransaction();
 							throw new ObjectUpdateException(e2);
 						}
 						finally
@@ -1247,11 +1283,13 @@ namespace Lornerel.Dali
 						}
 						catch (DaliException)
 						{
+							RollbackTransaction();
 							// Re-throw for prevention of DaliException wrapping by generic Exception catch
 							throw;
 						}
 						catch (System.Exception e2)
 						{
+							RollbackTransaction();
 							throw new ObjectInsertException(e2);
 						}
 						finally
@@ -1313,11 +1351,13 @@ namespace Lornerel.Dali
 				}
 				catch (DaliException)
 				{
+					RollbackTransaction();
 					// Re-throw for prevention of DaliException wrapping by generic Exception catch
 					throw;
 				}
 				catch (System.Exception e2)
 				{
+					RollbackTransaction();
 					throw new ObjectUpdateException(e2);
 				}
 				finally
@@ -1360,11 +1400,13 @@ namespace Lornerel.Dali
 					}
 					catch (DaliException)
 					{
+						RollbackTransaction();
 						// Re-throw for prevention of DaliException wrapping by generic Exception catch
 						throw;
 					}
 					catch (System.Exception e3)
 					{
+						RollbackTransaction();
 						throw new ObjectInsertException(e3);
 					}
 					finally
@@ -1416,11 +1458,13 @@ namespace Lornerel.Dali
 			}
 			catch (DaliException)
 			{
+				RollbackTransaction();
 				// Re-throw for prevention of DaliException wrapping by generic Exception catch
 				throw;
 			}
 			catch (System.Exception e)
 			{
+				RollbackTransaction();
 				throw new ObjectDeleteException(e);
 			}
 
@@ -1488,11 +1532,13 @@ namespace Lornerel.Dali
 			}
 			catch (DaliException)
 			{
+				RollbackTransaction();
 				// Re-throw for prevention of DaliException wrapping by generic Exception catch
 				throw;
 			}
 			catch (System.Exception e2)
 			{
+				RollbackTransaction();
 				throw new ObjectDeleteException(e2);
 			}
 			finally
@@ -1605,11 +1651,13 @@ namespace Lornerel.Dali
 			}
 			catch (DaliException)
 			{
+				RollbackTransaction();
 				// Re-throw for prevention of DaliException wrapping by generic Exception catch
 				throw;
 			}
 			catch (System.Exception e)
 			{
+				RollbackTransaction();
 				throw new ObjectLoadException(e);
 			}
 		}
@@ -1793,11 +1841,13 @@ namespace Lornerel.Dali
 			}
 			catch (DaliException)
 			{
+				RollbackTransaction();
 				// Re-throw for prevention of DaliException wrapping by generic Exception catch
 				throw;
 			}
 			catch (System.Exception e)
 			{
+				RollbackTransaction();
 				// Failures are reported as load errors, because Exists is a read.
 				throw new ObjectLoadException(e);
 			}

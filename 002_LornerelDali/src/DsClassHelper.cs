@@ -173,9 +173,10 @@ namespace Lornerel.Dali
                         // yields true.
                         md.IsNullable = !nonNullableColumns.ContainsKey(name);
 
-                        // Every synthesized member is added to the key list, including required
-                        // non-key columns, so those columns also take part in FindRowByKey.
-                        keyMemberDataList.Add(md);
+                        // Only key columns join the key list; a required non-key column takes no
+                        // part in FindRowByKey.
+                        if (md.IsKey)
+                            keyMemberDataList.Add(md);
 
                         bool found = false;
 
@@ -371,7 +372,7 @@ namespace Lornerel.Dali
 
 		/// <summary>
 		/// Returns new instances of the given type, one per matching row. With an empty or blank
-		/// criteria, every row in Rows is returned unsorted, including rows marked Deleted.
+		/// criteria, every row in Rows is returned unsorted, leaving out rows marked Deleted.
 		/// </summary>
 		internal override ArrayList Find(ConnectionInfo connInfo, Type type, string criteria, string order)
 		{
@@ -394,6 +395,9 @@ namespace Lornerel.Dali
 					dataRow = ((DataRowView) obj).Row;
 				else if ( obj is DataRow )
 					dataRow = (DataRow) obj;
+
+				if ( dataRow.RowState == DataRowState.Deleted )
+					continue;
 
 				// instantiate the object to be returned from the find
 				object returnObject = null;

@@ -12,17 +12,20 @@ namespace Lornerel.Dali
 		{
 			get
 			{
-				if (this.ContainsKey(key))
+				lock(SyncRoot)
 				{
-					WeakReference wr = (WeakReference) base[key];
-					object o = wr.Target;
-					if (o == null)
+					if (this.ContainsKey(key))
 					{
-						Remove(key);
+						WeakReference wr = (WeakReference) base[key];
+						object o = wr.Target;
+						if (o == null)
+						{
+							Remove(key);
+						}
+						return o;
 					}
-					return o;
+					return null;
 				}
-				return null;
 			}
 			set
 			{

@@ -269,6 +269,21 @@ namespace SqlServerStandIn
 			}
 		}
 
+		/// <summary>
+		/// SQL Server reports a computed column as not updatable; SQLite's generated columns are
+		/// hidden 2 (virtual) or 3 (stored) in table_xinfo.
+		/// </summary>
+		private bool Generated(string table, string column)
+		{
+			using (SqliteCommand cmd = db.CreateCommand())
+			{
+				cmd.CommandText = "SELECT hidden FROM pragma_table_xinfo(@table) WHERE name = @column";
+				cmd.Parameters.AddWithValue("@table", table);
+				cmd.Parameters.AddWithValue("@column", column);
+				return Convert.ToInt32(cmd.ExecuteScalar() ?? 0) >= 2;
+			}
+		}
+
 		private static List<string> Split(string text)
 		{
 			List<string> statements = new List<string>();
@@ -382,7 +397,7 @@ namespace SqlServerStandIn
 						tables.Add(table);
 					c.Table = tables.IndexOf(table) + 1;
 					c.BaseName = row["BaseColumnName"] as string;
-					c.Updatable = !c.Identity;
+					c.Updatable = !c.Identity && !Generated(table, c.BaseName);
 				}
 				columns.Add(c);
 				ordinals.Add(Convert.ToInt32(row["ColumnOrdinal"]));

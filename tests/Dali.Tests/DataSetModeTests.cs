@@ -141,6 +141,7 @@ namespace Lornerel.Dali.Tests.Ds
 			DataManager dm = Db.Manager(out ds);
 			foreach (string s in new[] { "Pear", "Apple", "Fig", "Kiwi" })
 				dm.Insert(new Item { Code = s.ToLower(), Qty = s.Length, Label = s });
+			ds.AcceptChanges();
 
 			List<Item> items = dm.Find<Item>("Qty > 3", "Label DESC");
 			Assert.Equal(new[] { "Pear", "Kiwi", "Apple" }, items.ConvertAll(i => i.Label));
@@ -152,6 +153,7 @@ namespace Lornerel.Dali.Tests.Ds
 			Assert.Equal(2, dm.Delete<Item>("Label = 'Pear' OR Label = 'Kiwi'"));
 			Assert.Equal(2, dm.Count(typeof(Item), null));
 			Assert.Equal(2, dm.Find<Item>(null, null).Count);
+			Assert.Equal(2, dm.Find(typeof(Item), null, null).Count);
 		}
 
 		[Fact]

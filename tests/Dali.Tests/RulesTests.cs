@@ -22,6 +22,12 @@ namespace Lornerel.Dali.Tests.Ds
 		public string Name;
 	}
 
+	public class Part
+	{
+		public int Id;
+		public string Name;
+	}
+
 	public class RulesTests
 	{
 		[Fact]
@@ -100,6 +106,30 @@ namespace Lornerel.Dali.Tests.Ds
 			NullKeyFieldException e = Assert.Throws<NullKeyFieldException>(() => dm.Insert(new Item { Label = "x" }));
 			Assert.Contains("Code", e.Message);
 			Assert.Throws<NoKeyFieldsException>(() => dm.Load(new NoKey { Name = "x" }));
+
+			// A required column without a member is no key, and its value has nowhere to go.
+			DataTable part = ds.Tables.Add("Part");
+			part.PrimaryKey = new[] { part.Columns.Add("Id", typeof(int)) };
+			part.Columns.Add("Name", typeof(string));
+			part.Columns.Add("Maker", typeof(string)).AllowDBNull = false;
+			part.Rows.Add(1, "Bolt", "Acme");
+			Part bolt = new Part { Id = 1 };
+			Assert.True(dm.Load(bolt));
+			Assert.Equal("Bolt", bolt.Name);
+
+			// Keys give the hash even where the manager is the default one.
+			DataManager.Default = dm;
+			try
+			{
+				Person made = new Person { Id = 7 };
+				Person created = dm.Create<Person>();
+				created.Id = 7;
+				Assert.True(made.Equals(created));
+			}
+			finally
+			{
+				DataManager.Default = null;
+			}
 		}
 
 		[Fact]

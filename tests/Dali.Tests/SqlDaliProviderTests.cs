@@ -41,6 +41,15 @@ namespace Lornerel.Dali.Tests.Sql
 		public int Ver;
 	}
 
+	[DaliClass(TableName = "Line")]
+	public class Line
+	{
+		public int Id;
+		public int Qty;
+		public int? Total;
+		public string Note;
+	}
+
 	/// <summary>
 	/// Starts the SQL Server stand-in (stubs/SqlServer) on a free loopback port with a fresh SQLite
 	/// file and creates the tables through SqlClient.
@@ -58,6 +67,7 @@ namespace Lornerel.Dali.Tests.Sql
 			Execute("CREATE TABLE [Person] ([Id] INTEGER PRIMARY KEY AUTOINCREMENT, [Name] nvarchar(50) NOT NULL, [Age] int NULL, [Amount] decimal(10,2) NOT NULL, [Born] datetime NULL);"
 				+ "CREATE TABLE [Item] ([Code] nvarchar(10) NOT NULL PRIMARY KEY, [Qty] int NULL, [Weight] float NULL, [Ref] uniqueidentifier NULL);"
 				+ "CREATE TABLE [Doc] ([Id] INTEGER PRIMARY KEY AUTOINCREMENT, [Title] nvarchar(50) NULL, [Ver] bigint NOT NULL DEFAULT 0);"
+				+ "CREATE TABLE [Line] ([Id] INTEGER PRIMARY KEY AUTOINCREMENT, [Qty] int NOT NULL, [Total] int AS ([Qty] * 2), [Note] nvarchar(20) NULL);"
 				+ "CREATE TRIGGER [DocVer] AFTER UPDATE OF [Title] ON [Doc] BEGIN UPDATE [Doc] SET [Ver] = [Ver] + 1 WHERE [Id] = NEW.[Id]; END");
 		}
 
@@ -175,6 +185,17 @@ namespace Lornerel.Dali.Tests.Sql
 			Assert.True(manager.Delete(item));
 			Assert.False(manager.Exists(item));
 			Assert.Null(manager.Find(new Item { Code = "A1" }));
+
+			// A computed column is read, never written.
+			Line line = new Line { Qty = 2, Note = "a" };
+			Assert.True(manager.Insert(line));
+			line.Qty = 3;
+			line.Note = "b";
+			Assert.True(manager.Update(line));
+			Line reloaded = new Line { Id = line.Id };
+			Assert.True(manager.Load(reloaded));
+			Assert.Equal(6, reloaded.Total);
+			Assert.Equal("b", reloaded.Note);
 		}
 
 		[Fact]
@@ -243,6 +264,9 @@ namespace Lornerel.Dali.Tests.Sql
 			Assert.Throws<DaliConcurrencyException>(() => mine.Delete(p));
 			Assert.True(mine.Load(p));
 			Assert.True(mine.Delete(p));
+			Person ageless = NewPerson(mine, "Ageless", null);
+			Assert.True(mine.Insert(ageless));
+			Assert.True(mine.Delete(ageless));
 
 			DataManager versioned = db.Manager(ConflictOption.CompareRowVersion);
 			versioned.Options.UseTransactions = true;
@@ -256,9 +280,10 @@ namespace Lornerel.Dali.Tests.Sql
 			db.Execute("UPDATE [Doc] SET [Title] = 'theirs' WHERE [Id] = " + doc.Id);
 			doc.Title = "v2";
 			Assert.Throws<DaliConcurrencyException>(() => versioned.Update(doc));
-			// The failed update leaves its transaction open; closing rolls it back.
-			versioned.Connection.Close();
+			// The failed update is rolled back: the row is free and the manager works on.
 			db.Execute("UPDATE [Doc] SET [Title] = 'free' WHERE [Id] = " + doc.Id);
+			Assert.True(versioned.Load(doc));
+			Assert.Equal("free", doc.Title);
 		}
 
 		[Fact]

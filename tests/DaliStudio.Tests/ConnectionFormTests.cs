@@ -94,6 +94,46 @@ namespace DaliStudio.Tests
 		}
 
 		/// <summary>
+		/// A provider without a control of its own, OK once focused with valid fields, then a
+		/// failed connect, missing fields, and "Not Listed" chosen after the failure.
+		/// </summary>
+		[Fact]
+		public void FailedOkKeepsTheDialogOpenAndTheProviderFree()
+		{
+			DataConnection dataConnection = new DataConnection();
+			dataConnection.Preferences = new Preferences();
+			ConnectionForm form = new ConnectionForm();
+			form.DataConnection = dataConnection;
+			try
+			{
+				form.Show();
+				ComboBox providers = Find<ComboBox>(form, "providerComboBox");
+				Panel panel = Find<Panel>(form, "providerPanel");
+				providers.SelectedValue = "Mono.Data.Sqlite";
+				Application.DoEvents();
+				Assert.Single(panel.Controls.Find("OleDbControl", false));
+				Find<Control>(form, "connectStringTextBox").Text = "Data Source=/nonexistent/folder/none.db";
+				Find<Button>(form, "okButton").Focus();
+				Application.DoEvents();
+
+				Assert.Equal("Connection Error", ClickOk(form));
+				Assert.Equal(DialogResult.None, form.DialogResult);
+				Find<Control>(form, "connectStringTextBox").Text = "";
+				Assert.Equal("Missing Information", ClickOk(form));
+				Assert.Equal(DialogResult.None, form.DialogResult);
+
+				providers.SelectedValue = "Other";
+				Assert.Single(panel.Controls.Find("Non20Control", false));
+				Assert.Equal("Missing Information", ClickOk(form));
+				Assert.Equal(DialogResult.None, form.DialogResult);
+			}
+			finally
+			{
+				form.Dispose();
+			}
+		}
+
+		/// <summary>
 		/// Each control's fields are filled through its binding to the DataConnection it is handed,
 		/// then its connection string, quote characters and missing-field message are read.
 		/// </summary>

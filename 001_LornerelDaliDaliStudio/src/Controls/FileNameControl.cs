@@ -41,23 +41,23 @@ namespace Lornerel.Dali.DaliStudio.Controls
 		{
 			get
 			{
-				if ((this.Mode & (Mode.Save | Mode.File)) > 0)
+				if ((this.Mode & (Mode.Save | Mode.File)) == (Mode.Save | Mode.File))
 					return this.saveFileDialog.DefaultExt;
-				else if ((this.Mode & (Mode.Open | Mode.File)) > 0)
+				else if ((this.Mode & (Mode.Open | Mode.File)) == (Mode.Open | Mode.File))
 					return this.openFileDialog.DefaultExt;
 				else
 					return null;
 			}
 			set
 			{
-				if ((this.Mode & (Mode.Save | Mode.File)) > 0)
+				if ((this.Mode & (Mode.Save | Mode.File)) == (Mode.Save | Mode.File))
 				{
 					this.saveFileDialog.DefaultExt = value;
 					// An empty extension turns off automatic appending. Any other value turns it
 					// on.
 					this.saveFileDialog.AddExtension = (value != string.Empty);
 				}
-				else if ((this.Mode & (Mode.Open | Mode.File)) > 0)
+				else if ((this.Mode & (Mode.Open | Mode.File)) == (Mode.Open | Mode.File))
 				{
 					this.openFileDialog.DefaultExt = value;
 					this.openFileDialog.AddExtension = (value != string.Empty);
