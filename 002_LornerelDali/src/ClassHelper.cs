@@ -585,13 +585,11 @@ namespace Lornerel.Dali
                                     {
                                         //Replace value for fieldName
                                         str = string.Format("{0}{1}{2}", str.Substring(0,ix), memberData.ColumnName, str.Substring(ixEnd));
-                                        found = true;
                                     }
                                     else if (!criteria && (nextChar == ' ' || nextChar == ','))
                                     {
                                         //Replace value for fieldName
                                         str = string.Format("{0}{1}{2}", str.Substring(0,ix), memberData.ColumnName, str.Substring(ixEnd));
-							            found = true;
                                     }
                                 }
                             }
