@@ -33,7 +33,7 @@ namespace Lornerel.Dali.DaliStudio
 			BinaryFormatter formatter = new BinaryFormatter();
 			IsolatedStorageFileStream preferencesFile = null;
 			IsolatedStorageFileStream connectionsFile = null;
-			IsolatedStorageFileStream editorFile = null;
+			IsolatedStorageFileStream userOptionsFile = null;
 			try
 			{
 				// The User, Domain and Assembly scope must match the store used by the
@@ -54,8 +54,8 @@ namespace Lornerel.Dali.DaliStudio
 				}
 				if( isf.GetFileNames(UserOptionsFileName).Length > 0 )
 				{
-					editorFile = new IsolatedStorageFileStream(UserOptionsFileName, FileMode.Open, FileAccess.Read);
-					UserOptions = (UserOptions)formatter.Deserialize(editorFile);
+					userOptionsFile = new IsolatedStorageFileStream(UserOptionsFileName, FileMode.Open, FileAccess.Read);
+					UserOptions = (UserOptions)formatter.Deserialize(userOptionsFile);
 					
 					// True only when the user options file exists and deserialized; missing
 					// preferences or connections files do not affect the result.
@@ -74,8 +74,8 @@ namespace Lornerel.Dali.DaliStudio
 					preferencesFile.Close();
 				if(connectionsFile != null)
 					connectionsFile.Close();
-				if(editorFile != null)
-					editorFile.Close();
+				if(userOptionsFile != null)
+					userOptionsFile.Close();
 			}
 			
 			return retval;
@@ -90,7 +90,7 @@ namespace Lornerel.Dali.DaliStudio
 			
 			IsolatedStorageFileStream preferencesFile = null;
 			IsolatedStorageFileStream connectionsFile = null;
-			IsolatedStorageFileStream editorFile = null;
+			IsolatedStorageFileStream userOptionsFile = null;
 			
 			try
 			{
@@ -102,8 +102,8 @@ namespace Lornerel.Dali.DaliStudio
 				connectionsFile = new IsolatedStorageFileStream(ConnectionsFileName, FileMode.Create, FileAccess.Write);
 				formatter.Serialize(connectionsFile, DataConnections);
 				
-				editorFile = new IsolatedStorageFileStream(UserOptionsFileName, FileMode.Create, FileAccess.Write);
-				formatter.Serialize(editorFile, UserOptions);
+				userOptionsFile = new IsolatedStorageFileStream(UserOptionsFileName, FileMode.Create, FileAccess.Write);
+				formatter.Serialize(userOptionsFile, UserOptions);
 			}
 			catch(Exception x)
 			{
@@ -115,8 +115,8 @@ namespace Lornerel.Dali.DaliStudio
 					preferencesFile.Close();
 				if(connectionsFile != null)
 					connectionsFile.Close();
-				if(editorFile != null)
-					editorFile.Close();
+				if(userOptionsFile != null)
+					userOptionsFile.Close();
 			}
 		}
 	}
