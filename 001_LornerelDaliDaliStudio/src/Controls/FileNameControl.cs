@@ -92,7 +92,7 @@ namespace Lornerel.Dali.DaliStudio.Controls
 		/// File takes precedence over Folder, and within File, Save takes precedence over Open.
 		/// With no matching flag the result stays None and the text is left unchanged.
 		/// </summary>
-		private void findAccessFileButton_Click(object sender, EventArgs e)
+		private void browseButton_Click(object sender, EventArgs e)
 		{
 			DialogResult result = DialogResult.None;
 			if ((this.Mode & Mode.File) > 0)
@@ -125,7 +125,7 @@ namespace Lornerel.Dali.DaliStudio.Controls
 		/// </summary>
 		private System.ComponentModel.IContainer components = null;
 
-		private System.Windows.Forms.Button findAccessFileButton;
+		private System.Windows.Forms.Button browseButton;
 		private System.Windows.Forms.TextBox fileNameTextBox;
 		private System.Windows.Forms.Label label;
 		private System.Windows.Forms.SaveFileDialog saveFileDialog;
@@ -150,7 +150,7 @@ namespace Lornerel.Dali.DaliStudio.Controls
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.findAccessFileButton = new System.Windows.Forms.Button();
+			this.browseButton = new System.Windows.Forms.Button();
 			this.fileNameTextBox = new System.Windows.Forms.TextBox();
 			this.label = new System.Windows.Forms.Label();
 			this.saveFileDialog = new System.Windows.Forms.SaveFileDialog();
@@ -158,18 +158,18 @@ namespace Lornerel.Dali.DaliStudio.Controls
 			this.openFileDialog = new System.Windows.Forms.OpenFileDialog();
 			this.SuspendLayout();
 			// 
-			// findAccessFileButton
+			// browseButton
 			// 
-			this.findAccessFileButton.CausesValidation = false;
-			this.findAccessFileButton.Font = new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
-			this.findAccessFileButton.ImageAlign = System.Drawing.ContentAlignment.BottomRight;
-			this.findAccessFileButton.Location = new System.Drawing.Point(207, 16);
-			this.findAccessFileButton.Name = "findAccessFileButton";
-			this.findAccessFileButton.Size = new System.Drawing.Size(24, 20);
-			this.findAccessFileButton.TabIndex = 10;
-			this.findAccessFileButton.Text = "...";
-			this.findAccessFileButton.TextAlign = System.Drawing.ContentAlignment.BottomRight;
-			this.findAccessFileButton.Click += new System.EventHandler(this.findAccessFileButton_Click);
+			this.browseButton.CausesValidation = false;
+			this.browseButton.Font = new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.browseButton.ImageAlign = System.Drawing.ContentAlignment.BottomRight;
+			this.browseButton.Location = new System.Drawing.Point(207, 16);
+			this.browseButton.Name = "browseButton";
+			this.browseButton.Size = new System.Drawing.Size(24, 20);
+			this.browseButton.TabIndex = 10;
+			this.browseButton.Text = "...";
+			this.browseButton.TextAlign = System.Drawing.ContentAlignment.BottomRight;
+			this.browseButton.Click += new System.EventHandler(this.browseButton_Click);
 			// 
 			// fileNameTextBox
 			// 
@@ -198,7 +198,7 @@ namespace Lornerel.Dali.DaliStudio.Controls
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.Controls.Add(this.fileNameTextBox);
 			this.Controls.Add(this.label);
-			this.Controls.Add(this.findAccessFileButton);
+			this.Controls.Add(this.browseButton);
 			this.Name = "FileNameControl";
 			this.Size = new System.Drawing.Size(232, 36);
 			this.ResumeLayout(false);
