@@ -211,15 +211,7 @@ namespace Lornerel.Dali.DaliStudio
 		{
 			get
 			{
-				// The switch on a bool is a plain true/false test; default covers false.
-				switch (((DaliObjectWizardPageControl)this.PreviousPage).ExtendDaliObject)
-				{
-					case true:
-						return true;
-
-					default:
-						return false;
-				}
+				return ((DaliObjectWizardPageControl)this.PreviousPage).ExtendDaliObject;
 			}
 		}
 
