@@ -73,9 +73,8 @@ namespace Lornerel.Dali.DaliStudio
 			CodeTypeDeclaration type = generateClass(tvi.CodeObjectName, tvi.DbObjectName);
 			codeNamespace.Types.Add(type);
 			
-			// The constructor is added to the type inside generateConstructor; the returned
-			// reference is only kept here.
-			CodeConstructor constructor = generateConstructor(tvi, type);
+			// The constructor is added to the type inside generateConstructor.
+			generateConstructor(tvi, type);
 			
 			foreach(TreeNode node in classNode.Nodes)
 			{
