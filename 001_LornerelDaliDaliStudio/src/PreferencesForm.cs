@@ -119,7 +119,7 @@ namespace Lornerel.Dali.DaliStudio
 			// rejected here. "My.Data" passes and "My_Data" fails on '_'.
 			foreach (char c in namespaceTextBox.Text)
 			{
-				if ((!char.IsLetterOrDigit(c)) && c != '.')
+				if (!char.IsLetterOrDigit(c) && c != '.')
 				{
 					errorProvider.SetError(namespaceTextBox, string.Format("The character '{0}' is not valid in a namespace.", c));
 					return false;
@@ -128,7 +128,7 @@ namespace Lornerel.Dali.DaliStudio
 
 			// Text[0] exists because blank input has already returned. "1Data" passes the
 			// character loop but fails here.
-			if ((!char.IsLetter(namespaceTextBox.Text[0])))
+			if (!char.IsLetter(namespaceTextBox.Text[0]))
 			{
 				errorProvider.SetError(namespaceTextBox, "The namespace must begin with a letter.");
 				return false;
