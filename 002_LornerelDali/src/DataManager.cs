@@ -67,7 +67,7 @@ namespace Lornerel.Dali
 		
 		/// <summary>
 		/// Gets or sets the DaliProvider instance used to create the Db connection or the DataSet, depending on the type of the DaliProvider.
-		/// Sets supervariables (usesDsDaliProvider_, dataSet_) as a side effect
+		/// Sets usesDsDaliProvider_ as a side effect
 		/// </summary>
 		public DaliProvider DaliProvider
 		{
@@ -176,7 +176,7 @@ namespace Lornerel.Dali
 		/// </summary>
 		private IDbTransaction transaction;
 		private IDbConnection connection_;
-		private DaliObjectCreatedEventHandler p;
+		private DaliObjectCreatedEventHandler objectCreated_;
 		private string connectString_;
 		/// <summary>
 		/// Null means caching is off; every cache step below checks for null first. Keys are ints
@@ -619,9 +619,7 @@ namespace Lornerel.Dali
 		/// </remarks>
 		public T Create<T>()
 		{
-			Type type = typeof(T);
-
-			return (T) Create(type);
+			return (T) Create(typeof(T));
 		}
 
 		/// <summary>
@@ -698,12 +696,12 @@ namespace Lornerel.Dali
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			add
 			{
-				p +=value;
+				objectCreated_ +=value;
 			}
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			remove
 			{
-				p -=value;
+				objectCreated_ -=value;
 			}
 		
 		}
@@ -718,8 +716,8 @@ namespace Lornerel.Dali
 			// The delegate is read twice, so a handler removed on another thread between the check
 			// and the call can still be invoked. The manager, not the sender argument, is passed
 			// as sender.
-			if (p != null)
-				this.p(this, e);
+			if (objectCreated_ != null)
+				this.objectCreated_(this, e);
 		}
 
 		#endregion
@@ -860,10 +858,8 @@ namespace Lornerel.Dali
 			{
 				bool ret;
 				ClassHelper helper;
-				Type objType;
 
-				objType = obj.GetType();
-				helper = GetClassHelper(objType);
+				helper = GetClassHelper(obj.GetType());
 				BeginTransaction();
 
 				ret = helper.Insert(new ConnectionInfo(connection, transaction, dataSet), obj);
@@ -1614,19 +1610,19 @@ namespace Lornerel.Dali
 		public Object Find(Object obj)
 		{
 			int id = 0;
-			Object tmp = null;
+			Object cached = null;
 
 			// Check cache first
 			if (Cache != null)
 			{
 				// Check if this is a cache we should use
 				id = GetUniqueObjectIdentifier(obj);
-				tmp = Cache[id];
+				cached = Cache[id];
 
 				// Return from cache if it exists
-				if (tmp != null)
+				if (cached != null)
 				{
-					return tmp;
+					return cached;
 				}
 			}
 
