@@ -66,7 +66,7 @@ namespace Lornerel.Dali
         }
         private bool CheckConcurrency
         {
-            get { return !(this.options.ConflictOption == System.Data.ConflictOption.OverwriteChanges); }
+            get { return this.options.ConflictOption != System.Data.ConflictOption.OverwriteChanges; }
         }
 
         // Get the flags used in reflection dependent on the AccessOnlyPublicFields.
@@ -752,11 +752,11 @@ namespace Lornerel.Dali
 
             if (val is DaliValue)
             {
-                DaliValue tmp = (DaliValue) val;
-                if (tmp.IsNull)
+                DaliValue daliValue = (DaliValue) val;
+                if (daliValue.IsNull)
                     val = null;
                 else
-                    val = tmp.Value;
+                    val = daliValue.Value;
             }
             else if (val == null || DaliNull.IsNull(val))
                 val = null;
@@ -799,7 +799,7 @@ namespace Lornerel.Dali
                 if (memberData.Type == typeof(object))
                     result = null;
                 else if (memberData.Type == typeof(DaliValue))
-                    result = new DaliValue((object)null);
+                    result = new DaliValue(null);
                 else if (memberData.IsFieldNullable)
                     result = null;
                 else if (typeof(IConvertible).IsAssignableFrom(memberData.DataType))
@@ -1016,7 +1016,7 @@ namespace Lornerel.Dali
 
                     if (memberData.IsNullable)
                     {
-                        ((IDataParameter)UpdateCommand.Parameters[i++]).Value = val == System.DBNull.Value ? 1 : 0; ;
+                        ((IDataParameter)UpdateCommand.Parameters[i++]).Value = val == System.DBNull.Value ? 1 : 0;
                     }
                     ((IDataParameter)UpdateCommand.Parameters[i++]).Value = val;
                 }
@@ -1028,7 +1028,7 @@ namespace Lornerel.Dali
 
                 if (rowVersionMemberData.IsNullable)
                 {
-                    ((IDataParameter)UpdateCommand.Parameters[i++]).Value = val == System.DBNull.Value ? 1 : 0; ;
+                    ((IDataParameter)UpdateCommand.Parameters[i++]).Value = val == System.DBNull.Value ? 1 : 0;
                 }
                 ((IDataParameter)UpdateCommand.Parameters[i++]).Value = val;
             }
@@ -1120,8 +1120,6 @@ namespace Lornerel.Dali
                 if (reader.Read())
                 {
                     int i = 0;
-                    Type type;
-                    type = obj.GetType();
 
                     object val;
                     object prevVal;
@@ -1220,9 +1218,9 @@ namespace Lornerel.Dali
 
                 if (CheckConcurrencyUseRowVersion)
                 {
-                    object tmp = VersionCommand.ExecuteScalar();
-                    tmp = ConvertFromDB(tmp, rowVersionMemberData);
-                    SetMemberValue(obj, rowVersionMemberData.FieldName, tmp);
+                    object rowVersion = VersionCommand.ExecuteScalar();
+                    rowVersion = ConvertFromDB(rowVersion, rowVersionMemberData);
+                    SetMemberValue(obj, rowVersionMemberData.FieldName, rowVersion);
                 }
 
                 if (dataRowsAffected > 0)
@@ -1474,7 +1472,6 @@ namespace Lornerel.Dali
 
                 foreach (MemberData memberData in this.memberDataList)
                 {
-                    colName = null;
                     colName = memberData.ColumnName;
 
                     val = row[colName];
@@ -1535,7 +1532,6 @@ namespace Lornerel.Dali
 
                 foreach (MemberData memberData in this.memberDataList)
                 {
-                    colName = null;
                     colName = memberData.ColumnName;
 
                     val = row[colName];
