@@ -49,14 +49,14 @@ namespace Lornerel.Dali
                 primaryKeys[column.ColumnName] = column.ColumnName;
 
             // list of non-nullable fields
-            Hashtable nullableFields = new Hashtable();
+            Hashtable requiredColumns = new Hashtable();
 
-            // Despite its name, this collects the columns that reject DBNull and are not keys;
+            // Collects the columns that reject DBNull and are not keys;
             // they later get members synthesized for them so a new row can be filled.
             foreach ( DataColumn column in dataTable.Columns )
             {
                 if ( !column.AllowDBNull && !primaryKeys.Contains(column.ColumnName))
-                    nullableFields[column.ColumnName] = column.ColumnName;
+                    requiredColumns[column.ColumnName] = column.ColumnName;
             }
 
             // examine the class member data
@@ -127,10 +127,10 @@ namespace Lornerel.Dali
             // (keys get priority, so we'll handle them first)
 
             // gather the names of the columns that haven't been matched up with fields
-            ArrayList listToRemove = new ArrayList(primaryKeys.Keys);
+            ArrayList candidateColumns = new ArrayList(primaryKeys.Keys);
             // Candidate columns for synthesized members: every key column plus every required
             // non-key column, so that rows have values for all of them.
-            listToRemove.AddRange(nullableFields.Keys);
+            candidateColumns.AddRange(requiredColumns.Keys);
 
             // Synthesized members exist only in implicit mode; with ExplicitMembers on, unmatched
             // key and required columns are left unmapped.
@@ -140,7 +140,7 @@ namespace Lornerel.Dali
                 ArrayList alreadyExistingKeys = new ArrayList();
                 // Key columns already covered by a mapped member are taken out first, so the same
                 // key never appears twice in keyMemberDataList.
-                foreach (string name in listToRemove)
+                foreach (string name in candidateColumns)
                     foreach (MemberData md in keyMemberDataList)
                         if (md.ColumnName == name)
                         {
@@ -149,10 +149,10 @@ namespace Lornerel.Dali
                         }
 
                 foreach (string name in alreadyExistingKeys)
-                    listToRemove.Remove(name);
+                    candidateColumns.Remove(name);
 
 
-                foreach (string name in listToRemove)
+                foreach (string name in candidateColumns)
                 {
                     // Skips columns already bound to a member, which also covers required columns
                     // matched in the first pass.
@@ -169,8 +169,7 @@ namespace Lornerel.Dali
                         md.Type = md.DataType = column.DataType;
                         md.IsAutoIncrement = column.AutoIncrement;
                         md.IsKey = primaryKeys.Contains(name);
-                        // nonNullableColumns is never filled in the shown code, so this always
-                        // yields true.
+                        // nonNullableColumns is never filled, so this always yields true.
                         md.IsNullable = !nonNullableColumns.ContainsKey(name);
 
                         // Only key columns join the key list; a required non-key column takes no
@@ -200,21 +199,19 @@ namespace Lornerel.Dali
             // construct the string arrays for select and insert column names
             foreach (MemberData md in memberDataList)
             {
-                string fieldName = null;
-
-                fieldName = md.ColumnName;
+                string columnName = md.ColumnName;
                     
                 // Key columns go to the where list and every other column to the select list, so a
                 // column is in exactly one of the two.
                 if (!md.IsKey)
-                    SelectStringItems.Add(fieldName);
+                    SelectStringItems.Add(columnName);
                 else
-                    WhereClauseItems.Add(fieldName);
+                    WhereClauseItems.Add(columnName);
 
                 // Auto-increment columns are left out of inserts because the DataTable generates
                 // their values.
                 if (!md.IsAutoIncrement)
-                    InsertColumnsItems.Add(fieldName);
+                    InsertColumnsItems.Add(columnName);
             }
 
 		}
@@ -415,15 +412,13 @@ namespace Lornerel.Dali
 
 				foreach ( MemberData memberData in memberDataList )
 				{
-					string columnName = null;
+					string columnName = memberData.ColumnName;
 
-                    columnName = memberData.ColumnName;
+					object value = dataRow[columnName];
 
-					object obj2 = dataRow[columnName];
+					value = ConvertFromDB(value, memberData);
 
-					obj2 = ConvertFromDB(obj2, memberData);
-
-					SetMemberValue(returnObject, memberData.FieldName, obj2);
+					SetMemberValue(returnObject, memberData.FieldName, value);
 				}
 			}
 
@@ -441,9 +436,7 @@ namespace Lornerel.Dali
 
             List<T> returnValue = new List<T>();
 
-            ICollection rows = null;
-
-            rows = FindRowsByCriteria(connInfo, criteria, order);
+            ICollection rows = FindRowsByCriteria(connInfo, criteria, order);
 
             foreach (object obj in rows)
             {
@@ -466,15 +459,13 @@ namespace Lornerel.Dali
 
                 foreach (MemberData memberData in memberDataList)
                 {
-                    string columnName = null;
+                    string columnName = memberData.ColumnName;
 
-                    columnName = memberData.ColumnName;
+                    object value = dataRow[columnName];
 
-                    object obj2 = dataRow[columnName];
+                    value = ConvertFromDB(value, memberData);
 
-                    obj2 = ConvertFromDB(obj2, memberData);
-
-                    SetMemberValue(returnObject, memberData.FieldName, obj2);
+                    SetMemberValue(returnObject, memberData.FieldName, value);
                 }
             }
 
