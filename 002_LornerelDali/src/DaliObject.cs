@@ -610,22 +610,22 @@ namespace Lornerel.Dali
 
 			// Fields are looked up with the configured binding flags, but properties only by the
 			// default public lookup.
-			MemberInfo mixin = type.GetField(memberName, this.bindingFlags_dali_);
+			MemberInfo member = type.GetField(memberName, this.bindingFlags_dali_);
 
-			if ( mixin == null )
-				mixin = type.GetProperty(memberName);
+			if ( member == null )
+				member = type.GetProperty(memberName);
 
 			// GetValue throws for an unknown name. InternalGetValue below returns null for one
 			// instead.
-			if ( mixin == null )
+			if ( member == null )
 				throw new InvalidMemberNameException(String.Format("'{0}' is not a field or property in class '{1}'.", memberName, this.theObject_dali_.GetType().Name));
 
 			object returnValue = null;
 
-			if ( mixin is FieldInfo )
-				returnValue =  ((FieldInfo) mixin).GetValue(this.theObject_dali_);
+			if ( member is FieldInfo )
+				returnValue =  ((FieldInfo) member).GetValue(this.theObject_dali_);
 			else
-				returnValue = ((PropertyInfo) mixin).GetValue(this.theObject_dali_, null);
+				returnValue = ((PropertyInfo) member).GetValue(this.theObject_dali_, null);
 
             return returnValue;
 		}
@@ -665,12 +665,12 @@ namespace Lornerel.Dali
 
             Type type = this.theObject_dali_.GetType();
 
-            MemberInfo mixin = type.GetField(memberName, this.bindingFlags_dali_);
+            MemberInfo member = type.GetField(memberName, this.bindingFlags_dali_);
 
-            if (mixin == null)
-                mixin = type.GetProperty(memberName);
+            if (member == null)
+                member = type.GetProperty(memberName);
 
-            if (mixin == null)
+            if (member == null)
                 return null;
 
             object returnValue = null;
@@ -679,10 +679,10 @@ namespace Lornerel.Dali
             // of a member even when its getter throws.
             try
             {
-                if (mixin is FieldInfo)
-                    returnValue = ((FieldInfo)mixin).GetValue(this.theObject_dali_);
+                if (member is FieldInfo)
+                    returnValue = ((FieldInfo)member).GetValue(this.theObject_dali_);
                 else
-                    returnValue = ((PropertyInfo)mixin).GetValue(this.theObject_dali_, null);
+                    returnValue = ((PropertyInfo)member).GetValue(this.theObject_dali_, null);
             }
             catch (Exception)
             {
@@ -704,20 +704,20 @@ namespace Lornerel.Dali
 
 			Type type = this.theObject_dali_.GetType();
 
-			MemberInfo mixin = type.GetField(memberName, this.bindingFlags_dali_);
+			MemberInfo member = type.GetField(memberName, this.bindingFlags_dali_);
 
-			if ( mixin == null )
-				mixin = type.GetProperty(memberName);
+			if ( member == null )
+				member = type.GetProperty(memberName);
 
-            if (mixin == null)
+            if (member == null)
             {
                 // An unknown name is stored as a dynamic field, which GetValue then returns ahead
                 // of any real member.
                 this.dynamicFields_dali_[memberName] = value;
             }
-			else if ( mixin is FieldInfo )
+			else if ( member is FieldInfo )
 			{
-				FieldInfo fieldInfo = (FieldInfo) mixin;
+				FieldInfo fieldInfo = (FieldInfo) member;
 
                 // A member that can hold a DaliValue always receives a wrapped value, so null
                 // becomes a DaliValue around null.
@@ -736,7 +736,7 @@ namespace Lornerel.Dali
 			}
 			else
 			{
-                PropertyInfo propertyInfo = (PropertyInfo)mixin;
+                PropertyInfo propertyInfo = (PropertyInfo)member;
 
                 if (propertyInfo.PropertyType.IsAssignableFrom(typeof(DaliValue)))
                 {
