@@ -81,7 +81,7 @@ namespace Lornerel.Dali
 
 			if(attrib.IsKeySet)
 			{
-				IsKey            = (bool)attrib.IsKey;
+				IsKey            = attrib.IsKey;
 			}
 
 			if(attrib.IsRowVersion)
