@@ -4,7 +4,7 @@ using System.Data;
 namespace Lornerel.Dali
 {
     /// <summary>
-    /// An implementation of the IDaliProvider interface for the DataSet class.
+    /// An implementation of DaliProvider for the DataSet class.
     /// </summary>
     public sealed class DsDaliProvider : DaliProvider
     {

@@ -5,7 +5,7 @@ using System.Data.SqlClient;
 namespace Lornerel.Dali
 {
 	/// <summary>
-	/// DaliProvider implementation for .NET's SqlDbClient
+	/// DaliProvider implementation for .NET's SqlClient
 	/// </summary>
 	public class SqlDaliProvider : DaliProvider
 	{
