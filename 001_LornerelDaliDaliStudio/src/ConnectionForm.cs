@@ -236,8 +236,9 @@ namespace Lornerel.Dali.DaliStudio
 				return;
 			}
 
-			// "Not Listed" has no factory to read tables through.
-			if (Factory == null)
+			// "Not Listed" has no factory to read tables through. Asked without creating the
+			// factory, so a listed provider that can't be loaded fails inside the try below.
+			if (providerRow == null || providerRow.IsNull("AssemblyQualifiedName"))
 			{
 				MessageBox.Show(this, "Please choose a data provider from the list.", "Missing Information", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				this.DialogResult = DialogResult.None;

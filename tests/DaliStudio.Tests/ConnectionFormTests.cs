@@ -95,7 +95,8 @@ namespace DaliStudio.Tests
 
 		/// <summary>
 		/// A provider without a control of its own, OK once focused with valid fields, then a
-		/// failed connect, missing fields, and "Not Listed" chosen after the failure.
+		/// failed connect, missing fields, a listed provider without a factory, and "Not Listed"
+		/// chosen after the failure.
 		/// </summary>
 		[Fact]
 		public void FailedOkKeepsTheDialogOpenAndTheProviderFree()
@@ -120,6 +121,12 @@ namespace DaliStudio.Tests
 				Assert.Equal(DialogResult.None, form.DialogResult);
 				Find<Control>(form, "connectStringTextBox").Text = "";
 				Assert.Equal("Missing Information", ClickOk(form));
+				Assert.Equal(DialogResult.None, form.DialogResult);
+
+				// Listed, but Mono can't create its factory.
+				providers.SelectedValue = "System.Data.OleDb";
+				Find<Control>(form, "connectStringTextBox").Text = "Data Source=none.mdb";
+				Assert.Equal("Connection Error", ClickOk(form));
 				Assert.Equal(DialogResult.None, form.DialogResult);
 
 				providers.SelectedValue = "Other";
